@@ -85,9 +85,9 @@ public class LineManager : MonoBehaviour
 
         for (int i = 0; i < Resolution; i++)
         {
-            // Dividing by Resolution rather than Resolution - 1 leaves the last point one step
-            // short of the right end: with width 2 and 101 points, x goes from -1 to about 0.98.
-            Points[i].x = Variables.Instance.LineWidth * (float)i / ((float)Resolution) - Variables.Instance.LineWidth / 2;
+            // Dividing by Resolution - 1 puts the last point on the right end: with width 2 and
+            // 101 points, x goes from -1 to 1.
+            Points[i].x = Variables.Instance.LineWidth * (float)i / ((float)Resolution - 1) - Variables.Instance.LineWidth / 2;
             Points[i].y = userHeightOffset;
             Points[i].z = Variables.Instance.DisplayDistance;
         }
@@ -107,7 +107,7 @@ public class LineManager : MonoBehaviour
         for (int i = 0; i < Resolution; i++)
         {
             Points[i].x = 0;
-            Points[i].y = Variables.Instance.LineHeight * (float)i / ((float)Resolution) - Variables.Instance.LineHeight / 2 + userHeightOffset;
+            Points[i].y = Variables.Instance.LineHeight * (float)i / ((float)Resolution - 1) - Variables.Instance.LineHeight / 2 + userHeightOffset;
             Points[i].z = Variables.Instance.DisplayDistance;
         }
 
@@ -125,10 +125,10 @@ public class LineManager : MonoBehaviour
 
         for (int i = 0; i < Resolution; i++)
         {
-            Points[i].x = Variables.Instance.LineWidth * (float)i / ((float)Resolution) - Variables.Instance.LineWidth / 2;
+            Points[i].x = Variables.Instance.LineWidth * (float)i / ((float)Resolution - 1) - Variables.Instance.LineWidth / 2;
             // Negating the whole expression makes this diagonal fall from left to right while
             // still centred on userHeightOffset.
-            Points[i].y = -(Variables.Instance.LineHeight * (float)i / ((float)Resolution) - Variables.Instance.LineHeight / 2 - userHeightOffset);
+            Points[i].y = -(Variables.Instance.LineHeight * (float)i / ((float)Resolution - 1) - Variables.Instance.LineHeight / 2 - userHeightOffset);
             Points[i].z = Variables.Instance.DisplayDistance;
         }
 
@@ -146,8 +146,8 @@ public class LineManager : MonoBehaviour
 
         for (int i = 0; i < Resolution; i++)
         {
-            Points[i].x = Variables.Instance.LineWidth * (float)i / ((float)Resolution) - Variables.Instance.LineWidth / 2;
-            Points[i].y = Variables.Instance.LineHeight * (float)i / ((float)Resolution) - Variables.Instance.LineHeight / 2 + userHeightOffset;
+            Points[i].x = Variables.Instance.LineWidth * (float)i / ((float)Resolution - 1) - Variables.Instance.LineWidth / 2;
+            Points[i].y = Variables.Instance.LineHeight * (float)i / ((float)Resolution - 1) - Variables.Instance.LineHeight / 2 + userHeightOffset;
             Points[i].z = Variables.Instance.DisplayDistance;
         }
 
@@ -191,10 +191,10 @@ public class LineManager : MonoBehaviour
 
         for (int i = 0; i < Resolution; i++)
         {
-            Points[i].x = Variables.Instance.LineWidth * (float)i / ((float)Resolution) - Variables.Instance.LineWidth / 2;
+            Points[i].x = Variables.Instance.LineWidth * (float)i / ((float)Resolution - 1) - Variables.Instance.LineWidth / 2;
             // SinFreq sets how many full waves fit across the width; with SinFreq 2 and height 1
             // the curve goes up and down twice with amplitude 0.5.
-            Points[i].y = Mathf.Sin((float)i / ((float)Resolution) * 2 * Mathf.PI * Variables.Instance.SinFreq) * Variables.Instance.LineHeight / 2 + userHeightOffset;
+            Points[i].y = Mathf.Sin((float)i / ((float)Resolution - 1) * 2 * Mathf.PI * Variables.Instance.SinFreq) * Variables.Instance.LineHeight / 2 + userHeightOffset;
             Points[i].z = Variables.Instance.DisplayDistance;
         }
 

@@ -23,6 +23,11 @@ public class MovesManager : MonoBehaviour
         }
     }
 
+    void Start()
+    {
+        StartCoroutine(FollowPath());
+    }
+
 
     void Update()
     {

@@ -178,9 +178,9 @@ namespace Solvira.Device.Tracker
 
         private void Start()
         {
-            // Checks the backing field, not the property, so this warns whenever the container has
-            // not been looked up yet, even if a play area exists.
-            if (_trackerContainer == null)
+            // Checks the property, which looks the container up, so this warns only when no play
+            // area exists.
+            if (TrackerContainer == null)
             {
                 Debug.LogWarning("Can't find the CameraRigTrackers " + 
                                  "will be created under the scene's root." + 
