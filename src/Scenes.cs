@@ -281,7 +281,7 @@ public static class Scenes
 
     /// <summary>
     /// One line on the running exercise: exercise, shape, and in the session whether it plays,
-    /// where the target is and the timer and precision shown.
+    /// where the target is, the timer and precision shown, and the autostart's countdown.
     /// </summary>
     public static string Status()
     {
@@ -290,8 +290,14 @@ public static class Scenes
         {
             return "menu: " + status;
         }
-        return "session: " + status + " playing " + GameLoopManager.instance.isPlaying
+        status = "session: " + status + " playing " + GameLoopManager.instance.isPlaying
             + " target " + GameObjectManager.instance.Target.transform.position
             + " timer " + UIManager.instance.TimerText.text + " precision " + UIManager.instance.PrecisionText.text;
+        AutoStartExercise autoStart = UnityEngine.Object.FindObjectOfType<AutoStartExercise>();
+        if (autoStart.GameObject_waitScreen.activeSelf)
+        {
+            status += " countdown " + autoStart.Text_waitScreenTimerText.text;
+        }
+        return status;
     }
 }

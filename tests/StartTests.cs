@@ -72,7 +72,7 @@ public class StartTests
         Assert.Contains("[AutoStart/Menu] Autostart triggered after 0.1s", run.Until("Autostart triggered after 0.1s").Last());
         string[] countdown = run.Until("Autostart triggered after 2s");
         Assert.Contains("Autostart triggered after 2s", countdown.Last());
-        Assert.Contains(countdown, line => line.StartsWith("session: CoordTeteOeil shape 0 playing False"));
+        Assert.Contains(countdown, line => line.StartsWith("session: CoordTeteOeil shape 0 playing False") && line.Contains("countdown <size=200>1</size>"));
         string[] playing = run.Until("timer 2 ");
         Assert.Contains("playing True", playing.Last());
 
