@@ -29,8 +29,7 @@ namespace Valve.VR
         Invalid = 0,
         HMD = 1,
         Controller = 2,
-        GenericTracker = 3,
-        TrackingReference = 4
+        GenericTracker = 3
     }
 
     public static class OpenVR
