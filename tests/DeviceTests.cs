@@ -102,6 +102,6 @@ public class DeviceTests
         Assert.True(Version.Parse("1.2.4") >= Version.Parse("1.2.3") && Version.Parse("1.2.3") <= Version.Parse("1.2.3"));
         Assert.True(Version.Parse("1.2.3.4") == new Version(1, 2, 3));
         Assert.True(Version.Parse("2.1") == new Version());
-        Assert.True(Version.Parse("a.b.c") != new Version(0, 0, 1));
+        Assert.True(Version.Parse("a.b.c") == new Version());
     }
 }
