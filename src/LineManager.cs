@@ -45,6 +45,7 @@ public class LineManager : MonoBehaviour
         LineDrawer.useWorldSpace = false;
 
         UIManager.instance.DropdownShape.value = Variables.Instance.ShapeID;
+        userHeightOffset = Camera.main.transform.position.y - 0.05f;
         DisplayShape();
     }
 

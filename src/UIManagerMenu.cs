@@ -138,10 +138,10 @@ public class UIManagerMenu : MonoBehaviour
         AngleHValue.text = Variables.Instance.AngleHorizontal.ToString("F0") + "°";
         AngleVvalue.text = Variables.Instance.AngleVertical.ToString("F0") + "°";
 
-        // Here the labels are the source and Variables the sink. float.Parse uses the current
-        // culture and throws FormatException on empty or non-numeric text.
-        Variables.Instance.HorizontalOffset = float.Parse(offsetHorizontalSpeedGhostText.text);
-        Variables.Instance.VerticalOffset = float.Parse(offsetVerticalSpeedGhostText.text);
+        // Here the labels are the source and Variables the sink, in the current culture. Empty or
+        // non-numeric text keeps the last value.
+        if (float.TryParse(offsetHorizontalSpeedGhostText.text, out float horizontalOffset)) Variables.Instance.HorizontalOffset = horizontalOffset;
+        if (float.TryParse(offsetVerticalSpeedGhostText.text, out float verticalOffset)) Variables.Instance.VerticalOffset = verticalOffset;
 
         SinFrecValue.text = Variables.Instance.SinFreq.ToString("F0");
         SpeedValue.text = Variables.Instance.Speed.ToString("F0") + " m/s";

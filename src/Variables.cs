@@ -77,7 +77,7 @@ public class Variables : MonoBehaviour
         {
             Variables.instance = this;
         }
-        else
+        else if (Variables.instance != this)
         {
             Destroy(this);
         }

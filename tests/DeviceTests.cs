@@ -41,14 +41,21 @@ public class DeviceTests
         Play.Frames(1);
         Assert.Same(connected, disconnected);
         Assert.Equal(0, TrackerManager.Count);
-        Assert.False(connected.activeSelf || follower.gameObject.activeSelf || ui.PanelTrackers.activeSelf);
+        GameObject root = connected.transform.parent.parent.gameObject;
+        Assert.False(root.activeSelf || follower.gameObject.activeSelf || ui.PanelTrackers.activeSelf);
         Assert.Same(playArea, follower.transform.parent);
 
         vr.SetConnected(5, device, true);
         Play.Frames(1);
         Assert.Same(connected, reconnected);
-        Assert.True(connected.activeSelf && follower.gameObject.activeSelf);
-        Assert.Equal(5, connected.transform.parent.parent.GetComponent<SteamVR_TrackedObject>().index);
+        Assert.True(connected.activeInHierarchy && follower.gameObject.activeSelf);
+        Assert.Equal(5, root.GetComponent<SteamVR_TrackedObject>().index);
+
+        // Another tracker takes the index that a disconnected one held.
+        vr.SetConnected(5, device, false);
+        vr.SetConnected(5, Tracker("LHR-6", "product 128 rev 1.5.0 lot 2017"), true);
+        Assert.Equal(1, TrackerManager.Count);
+        Assert.Equal("Tracker_LHR-6", TrackerManager.GetTracker(0).name);
     }
 
     [Fact]

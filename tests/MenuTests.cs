@@ -13,6 +13,16 @@ public class MenuTests
     [Fact]
     public void MenuRestoresAndWritesTheChoicesForTheSession()
     {
+        // Variables read before its own Awake is found by search, and that Awake keeps it.
+        Engine.Reset();
+        Variables early = null;
+        Engine.LoadScene(() =>
+        {
+            new GameObject("Variables").AddComponent<Variables>();
+            early = Variables.Instance;
+        });
+        Assert.True(early != null && early == Variables.Instance);
+
         UIManagerMenu menu = Play.Menu();
         Variables v = Variables.Instance;
         Assert.Equal((60f, 30f, 1f, 10f), (menu.AngleHSlider.value, menu.AngleVSlider.value, menu.SpeedSlider.value, menu.TimeToChangeShapeSlider.value));
@@ -24,6 +34,10 @@ public class MenuTests
         Shape(menu, 4).isOn = true;
         Play.Frames(1);
         Assert.Equal((3f, 5f, 4, 4), (v.Speed, v.HorizontalOffset, v.ShapeID, menu.DropdownShape.value));
+        menu.offsetHorizontalSpeedGhostText.text = "";
+        menu.SpeedSlider.value = 2;
+        Play.Frames(1);
+        Assert.Equal(("2 m/s", 5f), (menu.SpeedValue.text, v.HorizontalOffset));
         Assert.False(Shape(menu, 0).isOn);
         Assert.True(menu.SinFrecSlider.transform.parent.parent.gameObject.activeSelf);
         menu.DropdownShape.value = 2;
@@ -43,7 +57,7 @@ public class MenuTests
         Play.Frames(1);
         menu = UIManagerMenu.instance;
         Assert.True(menu.PlatformSettingsPanel.activeSelf && StaticVR_Manager.instance.activated);
-        Assert.Equal((1, 3f), (menu.ExerciseDropdown.value, menu.SpeedSlider.value));
+        Assert.Equal((1, 2f), (menu.ExerciseDropdown.value, menu.SpeedSlider.value));
         Assert.Equal("\u2190", menu.FirstDirectionButton.transform.GetChild(0).GetComponent<Text>().text);
 
         // Aim locking pins the shape in the menu too.

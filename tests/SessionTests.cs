@@ -15,7 +15,8 @@ public class SessionTests
         LineRenderer line = LineManager.instance.LineDrawerSphere;
         Vector3 eye = Camera.main.transform.position;
 
-        // The horizontal line spans the angle set, centred ahead.
+        // The horizontal line spans the angle set, centred ahead at eye height from the first draw.
+        Assert.InRange(line.GetPosition(0).y - eye.y, -0.1f, 0f);
         Assert.Equal(-30f, Yaw(line.GetPosition(0) - eye), 2);
         Assert.Equal(30f, Yaw(line.GetPosition(line.positionCount - 1) - eye), 2);
 

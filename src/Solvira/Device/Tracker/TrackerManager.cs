@@ -372,9 +372,9 @@ namespace Solvira.Device.Tracker
                 // Either this tracker is already connected & disabled
                 if (_serialNumberToIndex.TryGetValue(serialNumber, out var trackerIndex))
                 {
-                    // Get the tracker information & set the representation as active
+                    // Get the tracker information & set its instantiated root as active
                     trackerInfo = _trackers[trackerIndex];
-                    trackerInfo.Representation.SetActive(true);
+                    trackerInfo.TrackedObjectComponent.gameObject.SetActive(true);
                 
                     // Remove it from the tracking list as we will re-add it with the new index at the end
                     _trackers.Remove(_serialNumberToIndex[serialNumber]);
@@ -448,8 +448,10 @@ namespace Solvira.Device.Tracker
                 // Update tracker connexion status
                 trackerInfo.Connected = true;
 
-                // Add it to our one rows dictionaries
-                _trackers.Add(openVRIndex, trackerInfo);
+                // Add it to our one rows dictionaries. A disconnected tracker that still holds this
+                // index gives it up.
+                if (_trackers.TryGetValue(openVRIndex, out var previous)) _serialNumberToIndex.Remove(previous.SerialNumber);
+                _trackers[openVRIndex] = trackerInfo;
                 _serialNumberToIndex.Add(trackerInfo.SerialNumber, openVRIndex);
                 
                 // Event
@@ -460,8 +462,8 @@ namespace Solvira.Device.Tracker
                 Debug.Log($"Tracker disconnectedIndex:{openVRIndex}" +
                                $"TrackerManager");
                 
-                // Disable the tracker's representation & update connected state
-                trackerInfo.Representation.SetActive(false);
+                // Disable the tracker's instantiated root & update connected state
+                trackerInfo.TrackedObjectComponent.gameObject.SetActive(false);
                 trackerInfo.Connected = false;
                 // TrackerInfo is a struct, so the modified copy must be written back to the
                 // dictionary.
